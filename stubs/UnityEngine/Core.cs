@@ -69,8 +69,15 @@ namespace UnityEngine
 		internal void Send(string method, object arg = null)
 		{
 			MethodInfo m = GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-			if (m != null)
-				m.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { arg });
+			try
+			{
+				m?.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { arg });
+			}
+			catch (TargetInvocationException e)
+			{
+				// Like Unity, an exception in a script is logged and the frame goes on.
+				Console.Error.WriteLine(e.InnerException);
+			}
 		}
 	}
 

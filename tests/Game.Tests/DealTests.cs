@@ -17,5 +17,35 @@ public class DealTests : Match
 		Assert.Equal(best, first.upperValue);
 		Assert.Equal(best, first.lowerValue);
 		Assert.Equal(first.playerOwner, PC.currentPlayer);
+		Assert.Contains("introSound", AudioSource.played);
+	}
+
+	[Fact]
+	public void FourSeatsAndRackSizeHeldBetweenThreeAndSeven()
+	{
+		Start("iPlayerCount=4", "iRackCount=2");
+		Assert.Equal(4, GI.playersList.Count);
+		Assert.All(Enumerable.Range(0, 4), s => Assert.Equal(3, Rack(s).childCount));
+		Start("iRackCount=9");
+		Assert.Equal(7, Rack(0).childCount);
+	}
+
+	[Fact]
+	public void SetSixMakesTenTilesOfPipsZeroToThree()
+	{
+		Start("iSetType=6", "iRackCount=3");
+		Assert.Equal(4, GI.tileBag.Count);
+		Assert.All(GI.tileBag.Concat(Rack(0).Cast<Transform>().Concat(Rack(1).Cast<Transform>()).Select(t => t.gameObject)),
+			t => Assert.InRange(t.GetComponent<TileInfo>().lowerValue, 0, 3));
+	}
+
+	[Fact]
+	public void GuideIsDrawnUntilAKey()
+	{
+		Start("showInstructions=true");
+		Run("wait 0.1");
+		Assert.Contains(GUI.drawn, d => d.text == LanguageManager.GetText("GuideTitle"));
+		Run("key R", "wait 0.1");
+		Assert.DoesNotContain(GUI.drawn, d => d.text == LanguageManager.GetText("GuideTitle"));
 	}
 }

@@ -39,4 +39,24 @@ public abstract class Match
 		Vector3 s = Camera.main.WorldToScreenPoint(world);
 		return $"{s.x} {s.y}";
 	}
+
+	protected void Drag(Transform tile, Transform target) => Run($"drag {At(tile.position)} {Program.DropPoint(target.position)}", "wait 1");
+
+	protected static bool Fits(Transform tile, int pip) => tile.GetComponent<TileInfo>().upperValue == pip || tile.GetComponent<TileInfo>().lowerValue == pip;
+
+	protected int Pip(int end) => (end == 1 ? PC.pipPlacer_1 : PC.pipPlacer_2).GetComponent<PlacerInfo>().pipData;
+
+	protected Transform Fitting(int seat, bool fits) =>
+		Rack(seat).Cast<Transform>().FirstOrDefault(t => (Fits(t, Pip(1)) || Fits(t, Pip(2))) == fits);
+
+	/// <summary>Plays until it is the human's turn with the opening tile laid.</summary>
+	protected void UntilHumanTurn()
+	{
+		for (int i = 0; i < 20 && (PC.currentPlayer != 0 || PC.isAI || PC.firstTile != null); i++)
+		{
+			if (PC.firstTile != null && PC.currentPlayer == 0)
+				Drag(PC.firstTile.transform, GameObject.Find("First").transform);
+			Run("wait 1");
+		}
+	}
 }
