@@ -1148,7 +1148,7 @@ public class PlayerContoller : MonoBehaviour
 
 							if(playerToCheck == GI.numberOfPlayers)
 							{
-								playerToCheck = GI.numberOfPlayers-1;
+								playerToCheck = 0;
 							}
 							
 							if(playerToCheck < 0)

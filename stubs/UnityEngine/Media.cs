@@ -85,13 +85,11 @@ namespace UnityEngine
 		public static GUISkin skin = new GUISkin();
 		/// <summary>What the last OnGUI pass drew, in screen pixels from the top left.</summary>
 		public static List<Drawn> drawn = new List<Drawn>();
-		static List<Drawn> drawing = new List<Drawn>();
 		static Stack<Vector3> groups = new Stack<Vector3>();
 
 		internal static void BeginFrame()
 		{
-			drawn = drawing;
-			drawing = new List<Drawn>();
+			drawn = new List<Drawn>();
 			groups.Clear();
 			Event.current = new Event { type = Input.buttonDown[0] ? EventType.MouseDown : Input.buttonUp[0] ? EventType.MouseUp : EventType.Repaint, clickCount = Input.clickCount };
 		}
@@ -101,7 +99,7 @@ namespace UnityEngine
 			Vector3 g = groups.Count > 0 ? groups.Peek() : Vector3.zero;
 			float s = matrix.scale.x == 0 ? 1 : matrix.scale.x;
 			Rect screen = new Rect((r.x + g.x) * s, (r.y + g.y) * s, r.width * s, r.height * s);
-			drawing.Add(new Drawn { kind = kind, text = text, rect = screen });
+			drawn.Add(new Drawn { kind = kind, text = text, rect = screen });
 			return screen;
 		}
 

@@ -49,6 +49,25 @@ public abstract class Match
 	protected Transform Fitting(int seat, bool fits) =>
 		Rack(seat).Cast<Transform>().FirstOrDefault(t => (Fits(t, Pip(1)) || Fits(t, Pip(2))) == fits);
 
+	protected static int Sum(Transform t) => t.GetComponent<TileInfo>().upperValue + t.GetComponent<TileInfo>().lowerValue;
+
+	protected void SetPips(int pip1, int pip2)
+	{
+		PC.pipPlacer_1.GetComponent<PlacerInfo>().pipData = pip1;
+		PC.pipPlacer_2.GetComponent<PlacerInfo>().pipData = pip2;
+	}
+
+	/// <summary>Moves the tile with these pips from the bag or another rack into a seat's rack.</summary>
+	protected Transform Give(int seat, int upper, int lower)
+	{
+		Transform tile = GI.tileBag.Select(g => g.transform).Concat(Enumerable.Range(0, GI.playersList.Count).SelectMany(s => Rack(s).Cast<Transform>()))
+			.First(t => t.GetComponent<TileInfo>().id == "" + upper + lower);
+		GI.tileBag.Remove(tile.gameObject);
+		tile.parent = Rack(seat);
+		tile.GetComponent<TileInfo>().playerOwner = seat;
+		return tile;
+	}
+
 	/// <summary>Plays until it is the human's turn with the opening tile laid.</summary>
 	protected void UntilHumanTurn()
 	{
