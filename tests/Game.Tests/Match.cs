@@ -64,6 +64,8 @@ public abstract class Match
 			.First(t => t.GetComponent<TileInfo>().id == "" + upper + lower);
 		GI.tileBag.Remove(tile.gameObject);
 		tile.parent = Rack(seat);
+		tile.localPosition = new Vector3(7 * Rack(seat).childCount - 28, 0.5f, 0);
+		tile.localEulerAngles = Vector3.zero;
 		tile.GetComponent<TileInfo>().playerOwner = seat;
 		return tile;
 	}
