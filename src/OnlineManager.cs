@@ -86,9 +86,12 @@ public class OnlineManager : MonoBehaviour
 		}
 
 		string line;
-		// A move waits until PlayerContoller has taken the one before it.
+		// A move waits until PlayerContoller has taken the one before it, and the next match's hands
+		// wait until this match's scene is gone.
 		while(newMove == string.Empty && received.TryPeek(out line))
 		{
+			if(line[0] == 'H' && Camera.main.GetComponent<GameInfo>().endGame)
+				break;
 			received.TryDequeue(out line);
 			string body = line.Substring(1);
 			if(line[0] == 'H' && body.StartsWith("1"))
