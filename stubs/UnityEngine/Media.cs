@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum KeyCode { None, Space, R, Escape, Return }
+	public enum KeyCode { None, Space, R }
 
 	public static class Input
 	{

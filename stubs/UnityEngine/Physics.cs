@@ -78,7 +78,6 @@ namespace UnityEngine
 			Engine.objects.SelectMany(g => g.components.OfType<BoxCollider>()).Where(c => c.Live).ToList();
 
 		public static bool Raycast(Ray ray, out RaycastHit hit) => Raycast(ray, out hit, float.MaxValue, DefaultRaycastLayers);
-		public static bool Raycast(Ray ray, out RaycastHit hit, float distance) => Raycast(ray, out hit, distance, DefaultRaycastLayers);
 
 		public static bool Raycast(Ray ray, out RaycastHit hit, float distance, int layerMask)
 		{

@@ -6,12 +6,6 @@ public class EndTests : Match
 {
 	int Pips(int seat) => Rack(seat).Cast<Transform>().Sum(Sum);
 
-	void ClickButton(string text)
-	{
-		GUI.Drawn b = GUI.drawn.First(d => d.kind == "button" && d.text == text);
-		Run($"click {b.rect.x + b.rect.width / 2} {Screen.height - b.rect.y - b.rect.height / 2}", "wait 0.5");
-	}
-
 	// The human's turn holding one tile, which fits.
 	Transform LastTile()
 	{

@@ -40,6 +40,12 @@ public abstract class Match
 		return $"{s.x} {s.y}";
 	}
 
+	protected void ClickButton(string text)
+	{
+		GUI.Drawn b = GUI.drawn.First(d => d.kind == "button" && d.text == text);
+		Run($"click {b.rect.x + b.rect.width / 2} {UnityEngine.Screen.height - b.rect.y - b.rect.height / 2}", "wait 0.5");
+	}
+
 	protected void Drag(Transform tile, Transform target) => Run($"drag {At(tile.position)} {Program.DropPoint(target.position)}", "wait 1");
 
 	protected static bool Fits(Transform tile, int pip) => tile.GetComponent<TileInfo>().upperValue == pip || tile.GetComponent<TileInfo>().lowerValue == pip;

@@ -8,12 +8,6 @@ public class TableTests : Match
 	static bool FaceDown(Transform t) => t.localEulerAngles.z > 90 && t.localEulerAngles.z < 270;
 	static Color Tint(Transform t) => t.GetComponent<Renderer>().materials[0].colors["_Color"];
 
-	void ClickButton(string text)
-	{
-		GUI.Drawn b = GUI.drawn.First(d => d.kind == "button" && d.text == text);
-		Run($"click {b.rect.x + b.rect.width / 2} {Screen.height - b.rect.y - b.rect.height / 2}", "wait 0.5");
-	}
-
 	[Fact]
 	public void PassAndPlayHidesRacksFlipsTheSeatOnTurnAndCallsEachSeat()
 	{
