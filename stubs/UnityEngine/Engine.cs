@@ -86,7 +86,7 @@ namespace UnityEngine
 			if (Input.buttonDown[0] && Camera.main && Physics.Raycast(Camera.main.ScreenPointToRay(Input.mousePosition), out RaycastHit hit))
 				hit.transform.gameObject.SendMessage("OnMouseDown", null);
 			foreach (MonoBehaviour b in Behaviours())
-				if (!b.destroyed)
+				if (b.enabled && !b.destroyed)
 					b.Send("Update");
 			foreach (Coroutine c in coroutines.ToList())
 				if (c.resumeAt <= Time.time + 1e-4f)
