@@ -57,8 +57,7 @@ public class AddTile : MonoBehaviour
 		isBagEmpty = true;
 		foreach(GameObject tile in GI.tileBag)
 		{
-			TileInfo info = tile.GetComponent<TileInfo>();
-			if(info.upperValue == pip1 || info.lowerValue == pip1 || info.upperValue == pip2 || info.lowerValue == pip2)
+			if(Fits(tile.GetComponent<TileInfo>(), pip1, pip2))
 				isBagEmpty = false;
 		}
 	}
@@ -77,8 +76,7 @@ public class AddTile : MonoBehaviour
 		{
 			foreach(Transform tile in player.GetChild(0))
 			{
-				TileInfo info = tile.GetComponent<TileInfo>();
-				if(info.upperValue == pip1 || info.lowerValue == pip1 || info.upperValue == pip2 || info.lowerValue == pip2)
+				if(Fits(tile.GetComponent<TileInfo>(), pip1, pip2))
 				{
 					PC.NextPlayer();
 					return;
@@ -88,5 +86,10 @@ public class AddTile : MonoBehaviour
 
 		GI.endGame = true;
 		GI.EmptyBagWinner();
+	}
+
+	static bool Fits(TileInfo info, int pip1, int pip2)
+	{
+		return info.upperValue == pip1 || info.lowerValue == pip1 || info.upperValue == pip2 || info.lowerValue == pip2;
 	}
 }

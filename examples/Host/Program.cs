@@ -100,7 +100,7 @@ namespace Host
 			}
 		}
 
-		static string Screen2(Vector3 world)
+		static string ScreenPoint(Vector3 world)
 		{
 			Vector3 s = Camera.main.WorldToScreenPoint(world);
 			return $"{Math.Round(s.x)} {Math.Round(s.y)}";
@@ -111,7 +111,7 @@ namespace Host
 		public static string DropPoint(Vector3 world)
 		{
 			Vector3 c = Camera.main.transform.position;
-			return Screen2(new Vector3((8 * world.x - c.x) / 7, 0, (8 * world.z - c.z) / 7));
+			return ScreenPoint(new Vector3((8 * world.x - c.x) / 7, 0, (8 * world.z - c.z) / 7));
 		}
 
 		static string Pips(TileInfo t) => $"[{t.upperValue}|{t.lowerValue}]";
@@ -135,13 +135,13 @@ namespace Host
 						TileInfo info = t.GetComponent<TileInfo>();
 						float z = t.localEulerAngles.z;
 						Color c = t.GetComponent<Renderer>().materials[0].colors.TryGetValue("_Color", out Color col) ? col : Color.white;
-						o.Write($"  {info.id} {Pips(info)} {(z > 90 && z < 270 ? "down" : "up")}{(c.r < 1 ? " grey" : "")} @{Screen2(t.position)}");
+						o.Write($"  {info.id} {Pips(info)} {(z > 90 && z < 270 ? "down" : "up")}{(c.r < 1 ? " grey" : "")} @{ScreenPoint(t.position)}");
 					}
 					o.WriteLine();
 				}
 				Transform add = cam.transform.Find("Add Tile");
 				if (add)
-					o.WriteLine($"Add Tile @{Screen2(add.position)}  bag: {gi.tileBag.Count}");
+					o.WriteLine($"Add Tile @{ScreenPoint(add.position)}  bag: {gi.tileBag.Count}");
 				o.Write("chain:");
 				foreach (GameObject t in GameInfo.chainList)
 					o.Write($"  {t.GetComponent<TileInfo>().id} {Pips(t.GetComponent<TileInfo>())} at ({t.transform.position.x:0.#}, {t.transform.position.z:0.#}) yaw {t.transform.eulerAngles.y:0}");

@@ -24,7 +24,7 @@ public class EndTests : Match
 	{
 		Transform tile = LastTile();
 		int others = Pips(1);
-		Drag(tile, PC.pipPlacer_1.Cast<Transform>().First(a => a.GetComponent<Collider>().enabled && a.name != "UpAux"));
+		Drag(tile, OpenAnchor(PC.pipPlacer_1));
 		Assert.True(GI.endGame);
 		Assert.Equal(others, PlayerPrefs.GetInt("Score0"));
 		Assert.Contains(GUI.drawn, d => d.text == "You won this match");
@@ -39,7 +39,7 @@ public class EndTests : Match
 	public void NoClearsTheScoresAndGoesToSettings()
 	{
 		Transform tile = LastTile();
-		Drag(tile, PC.pipPlacer_1.Cast<Transform>().First(a => a.GetComponent<Collider>().enabled && a.name != "UpAux"));
+		Drag(tile, OpenAnchor(PC.pipPlacer_1));
 		ClickButton("No");
 		Assert.Equal("Settings", Engine.sceneName);
 		Assert.Equal(0, PlayerPrefs.GetInt("Score0"));

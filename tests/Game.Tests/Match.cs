@@ -52,6 +52,9 @@ public abstract class Match
 
 	protected int Pip(int end) => (end == 1 ? PC.pipPlacer_1 : PC.pipPlacer_2).GetComponent<PlacerInfo>().pipData;
 
+	protected static Transform OpenAnchor(Transform placer) =>
+		placer.Cast<Transform>().First(a => a.GetComponent<Collider>().enabled && a.name != "UpAux");
+
 	protected Transform Fitting(int seat, bool fits) =>
 		Rack(seat).Cast<Transform>().FirstOrDefault(t => (Fits(t, Pip(1)) || Fits(t, Pip(2))) == fits);
 

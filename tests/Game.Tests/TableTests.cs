@@ -46,7 +46,7 @@ public class TableTests : Match
 		Transform tile = Fitting(0, true);
 		int end = Fits(tile, Pip(1)) ? 1 : 2;
 		Transform placer = end == 1 ? PC.pipPlacer_1 : PC.pipPlacer_2;
-		Drag(tile, placer.Cast<Transform>().First(a => a.GetComponent<Collider>().enabled && a.name != "UpAux"));
+		Drag(tile, OpenAnchor(placer));
 		Assert.True(tile.GetComponent<TileInfo>().isPlaced);
 	}
 }
