@@ -1214,6 +1214,7 @@ public class PlayerContoller : MonoBehaviour
 
 					canAdd = true;
 					int rndIndex = Random.Range(0, GI.tileBag.Count);
+					bool drew = GI.tileBag.Count > 0;
 					aTile.Add(rndIndex);
 
 					playersMissingTiles[currentPlayer] = new List<int>();
@@ -1221,7 +1222,7 @@ public class PlayerContoller : MonoBehaviour
 					playersMissingTiles[currentPlayer].Add(pipPlacer_2.GetComponent<PlacerInfo>().pipData);
 
 					if(GI.tileBag.Count == 0){
-						if(keepStealing){
+						if(keepStealing && drew){
 							if(GUISettingss.isOrderClockwise)
 							{
 								currentPlayer++;

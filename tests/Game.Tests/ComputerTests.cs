@@ -89,6 +89,19 @@ public class ComputerTests : Match
 	}
 
 	[Fact]
+	public void KeepStealingWithTheBagEmptyTheComputerPassesToASeatThatCanPlay()
+	{
+		ComputerTurn("iRackCount=3", "keepStealing=true");
+		int missing = Enumerable.Range(0, 7).First(p => !Rack(1).Cast<Transform>().Any(t => Fits(t, p)) && Rack(0).Cast<Transform>().Any(t => Fits(t, p)));
+		SetPips(missing, missing);
+		GI.tileBag.Clear();
+		Run("wait 3.5");
+		Assert.Equal(0, PC.currentPlayer);
+		Assert.False(PC.isAI);
+		Assert.False(GI.endGame);
+	}
+
+	[Fact]
 	public void TurnsGoRoundBothWays()
 	{
 		Start("iPlayerCount=4");
