@@ -72,7 +72,8 @@ namespace Host
 			if (w.Length == 0)
 				return;
 			float[] n = w.Skip(1).Select(s => float.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out float v) ? v : 0).ToArray();
-			switch (w[0])
+			int need = w[0] switch { "wait" or "key" => 1, "down" or "move" or "click" or "dclick" => 2, "drag" => 4, _ => 0 };
+			switch (w.Length > need ? w[0] : "")
 			{
 				case "show": output.Write(Show()); break;
 				case "wait": Wait(n[0]); break;
@@ -95,7 +96,7 @@ namespace Host
 						Frame(n[0] + (n[2] - n[0]) * i / 8, n[1] + (n[3] - n[1]) * i / 8, true);
 					Frame(n[2], n[3], false);
 					break;
-				case "key": Frame(mouse.x, mouse.y, false, 1, Enum.Parse<KeyCode>(w[1], true)); break;
+				case "key": Frame(mouse.x, mouse.y, false, 1, Enum.TryParse(w[1], true, out KeyCode k) ? k : (KeyCode)(-1)); break; // a key the game doesn't name
 				default: output.WriteLine("commands: show, wait S, down X Y, move X Y, up, click X Y, dclick X Y, drag X1 Y1 X2 Y2, key NAME, quit"); break;
 			}
 		}
@@ -143,7 +144,7 @@ namespace Host
 				if (add)
 					o.WriteLine($"Add Tile @{ScreenPoint(add.position)}  bag: {gi.tileBag.Count}");
 				o.Write("chain:");
-				foreach (GameObject t in GameInfo.chainList)
+				foreach (GameObject t in GameInfo.chainList ?? Enumerable.Empty<GameObject>())
 					o.Write($"  {t.GetComponent<TileInfo>().id} {Pips(t.GetComponent<TileInfo>())} at ({t.transform.position.x:0.#}, {t.transform.position.z:0.#}) yaw {t.transform.eulerAngles.y:0}");
 				o.WriteLine();
 				foreach (Transform placer in new[] { pc.pipPlacer_1, pc.pipPlacer_2 })
