@@ -1114,8 +1114,10 @@ public class GameInfo : MonoBehaviour
 		
 		StartCoroutine(GetComponent<PlayerContoller>().pipPlacer_1.GetComponent<PlacerInfo>().CheckAdjacentTiles());
 		
-		// Every relayout is saved, so a restore gets the rearranged positions.
-		SaveChainAndRacks();
+		// Every relayout in a match is saved, so a restore gets the rearranged positions; after the
+		// end the save stays cleared, so the next scene starts a new game.
+		if(!endGame)
+			SaveChainAndRacks();
 		
 		
 		
@@ -1408,10 +1410,9 @@ public class GameInfo : MonoBehaviour
 				}
 			}
 			
-			// count holds the index of this player's last tile id, so the next player's rack count
-			// starts one after it. With an empty rack count is left unchanged from the previous
-			// player.
-			position = count + 1;
+			// The next player's rack count follows this player's count and its tile ids, so an
+			// empty rack moves on by one field.
+			position += int.Parse(parse[position]) + 1;
 			mainPlayer = transform.Find("Player " + (iPlayer + 1));
 			TempMainPlayerArrange();
 		}

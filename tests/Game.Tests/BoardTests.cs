@@ -64,12 +64,17 @@ public class BoardTests : Match
 		Assert.True(Vector3.Distance(GI.firstTile.transform.position, PC.board.position) < 0.01f);
 	}
 
-	[Fact]
-	public void SpaceRebuildsTheSavedRacksChainPipsAndTurn()
+	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public void SpaceRebuildsTheSavedRacksChainPipsAndTurn(bool secondRackEmpty)
 	{
 		Start("seed=2");
 		UntilHumanTurn();
 		Transform tile = Fitting(0, true);
+		if (secondRackEmpty)
+			foreach (Transform t in Rack(1).Cast<Transform>().ToList())
+				t.parent = Rack(0);
 		Run($"dclick {At(tile.position)}", "wait 0.5");
 		string Snapshot() => string.Join(";", Enumerable.Range(0, 2).Select(s => string.Join(",", Rack(s).Cast<Transform>().Select(t => t.GetComponent<TileInfo>().id).OrderBy(x => x))))
 			+ "|" + string.Join(",", GameInfo.chainList.Select(g => g.GetComponent<TileInfo>().id + g.transform.position))

@@ -36,6 +36,15 @@ public class EndTests : Match
 	}
 
 	[Fact]
+	public void LayingTheChainOutAfterTheEndLeavesNothingForSpaceToRestore()
+	{
+		Transform tile = LastTile();
+		Drag(tile, OpenAnchor(PC.pipPlacer_1));
+		Run("key R", "wait 0.5", "key Space", "wait 0.2");
+		Assert.Equal(3, Rack(0).childCount);
+	}
+
+	[Fact]
 	public void NoClearsTheScoresAndGoesToSettings()
 	{
 		Transform tile = LastTile();
