@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 
 
 public class PlayerContoller : MonoBehaviour
@@ -170,17 +171,17 @@ public class PlayerContoller : MonoBehaviour
 			OnlineManager.newMove = string.Empty;
 			string tileID = newMove[0];
 			string[] auxiliar = newMove[1].Split(","[0]);
-			Vector3 tilePos = new Vector3(float.Parse(auxiliar[0])+chainOffset.x, float.Parse(auxiliar[1]), float.Parse(auxiliar[2])+chainOffset.z);
+			Vector3 tilePos = new Vector3(float.Parse(auxiliar[0], CultureInfo.InvariantCulture)+chainOffset.x, float.Parse(auxiliar[1], CultureInfo.InvariantCulture), float.Parse(auxiliar[2], CultureInfo.InvariantCulture)+chainOffset.z);
 			auxiliar = newMove[2].Split(","[0]);
-			Vector3 tileRot = new Vector3(float.Parse(auxiliar[0]), float.Parse(auxiliar[1]), float.Parse(auxiliar[2]));
+			Vector3 tileRot = new Vector3(float.Parse(auxiliar[0], CultureInfo.InvariantCulture), float.Parse(auxiliar[1], CultureInfo.InvariantCulture), float.Parse(auxiliar[2], CultureInfo.InvariantCulture));
 			auxiliar = newMove[3].Split(","[0]);
-			Vector3 pp1Pos = new Vector3(float.Parse(auxiliar[0])+chainOffset.x, float.Parse(auxiliar[1]), float.Parse(auxiliar[2])+chainOffset.z);
+			Vector3 pp1Pos = new Vector3(float.Parse(auxiliar[0], CultureInfo.InvariantCulture)+chainOffset.x, float.Parse(auxiliar[1], CultureInfo.InvariantCulture), float.Parse(auxiliar[2], CultureInfo.InvariantCulture)+chainOffset.z);
 			auxiliar = newMove[4].Split(","[0]);
-			Vector3 pp1Rot = new Vector3(float.Parse(auxiliar[0]), float.Parse(auxiliar[1]), float.Parse(auxiliar[2]));
+			Vector3 pp1Rot = new Vector3(float.Parse(auxiliar[0], CultureInfo.InvariantCulture), float.Parse(auxiliar[1], CultureInfo.InvariantCulture), float.Parse(auxiliar[2], CultureInfo.InvariantCulture));
 			auxiliar = newMove[5].Split(","[0]);
-			Vector3 pp2Pos = new Vector3(float.Parse(auxiliar[0])+chainOffset.x, float.Parse(auxiliar[1]), float.Parse(auxiliar[2])+chainOffset.z);
+			Vector3 pp2Pos = new Vector3(float.Parse(auxiliar[0], CultureInfo.InvariantCulture)+chainOffset.x, float.Parse(auxiliar[1], CultureInfo.InvariantCulture), float.Parse(auxiliar[2], CultureInfo.InvariantCulture)+chainOffset.z);
 			auxiliar = newMove[6].Split(","[0]);
-			Vector3 pp2Rot = new Vector3(float.Parse(auxiliar[0]), float.Parse(auxiliar[1]), float.Parse(auxiliar[2]));
+			Vector3 pp2Rot = new Vector3(float.Parse(auxiliar[0], CultureInfo.InvariantCulture), float.Parse(auxiliar[1], CultureInfo.InvariantCulture), float.Parse(auxiliar[2], CultureInfo.InvariantCulture));
 			pipPlacer_1.GetComponent<PlacerInfo>().pipData = int.Parse(newMove[7]);
 			pipPlacer_2.GetComponent<PlacerInfo>().pipData = int.Parse(newMove[8]);
 			int placerNumber = int.Parse(newMove[9]);
@@ -873,9 +874,9 @@ public class PlayerContoller : MonoBehaviour
 	IEnumerator SendNewMove(string TID, int TPN, Transform TCT, Transform PP1, Transform PP2){
 		yield return new WaitForSeconds(.3f);
 
-		string msg = TID+"#"+(TCT.position.x-chainOffset.x)+","+TCT.position.y+","+(TCT.position.z-chainOffset.z)+"#"+TCT.eulerAngles.x+","+TCT.eulerAngles.y+","+TCT.eulerAngles.z;
-		msg += "#"+(PP1.position.x-chainOffset.x)+","+PP1.position.y+","+(PP1.position.z-chainOffset.z)+"#"+PP1.eulerAngles.x+","+PP1.eulerAngles.y+","+PP1.eulerAngles.z;
-		msg += "#"+(PP2.position.x-chainOffset.x)+","+PP2.position.y+","+(PP2.position.z-chainOffset.z)+"#"+PP2.eulerAngles.x+","+PP2.eulerAngles.y+","+PP2.eulerAngles.z;
+		string msg = TID+"#"+(TCT.position.x-chainOffset.x).ToString(CultureInfo.InvariantCulture)+","+TCT.position.y.ToString(CultureInfo.InvariantCulture)+","+(TCT.position.z-chainOffset.z).ToString(CultureInfo.InvariantCulture)+"#"+TCT.eulerAngles.x.ToString(CultureInfo.InvariantCulture)+","+TCT.eulerAngles.y.ToString(CultureInfo.InvariantCulture)+","+TCT.eulerAngles.z.ToString(CultureInfo.InvariantCulture);
+		msg += "#"+(PP1.position.x-chainOffset.x).ToString(CultureInfo.InvariantCulture)+","+PP1.position.y.ToString(CultureInfo.InvariantCulture)+","+(PP1.position.z-chainOffset.z).ToString(CultureInfo.InvariantCulture)+"#"+PP1.eulerAngles.x.ToString(CultureInfo.InvariantCulture)+","+PP1.eulerAngles.y.ToString(CultureInfo.InvariantCulture)+","+PP1.eulerAngles.z.ToString(CultureInfo.InvariantCulture);
+		msg += "#"+(PP2.position.x-chainOffset.x).ToString(CultureInfo.InvariantCulture)+","+PP2.position.y.ToString(CultureInfo.InvariantCulture)+","+(PP2.position.z-chainOffset.z).ToString(CultureInfo.InvariantCulture)+"#"+PP2.eulerAngles.x.ToString(CultureInfo.InvariantCulture)+","+PP2.eulerAngles.y.ToString(CultureInfo.InvariantCulture)+","+PP2.eulerAngles.z.ToString(CultureInfo.InvariantCulture);
 		msg += "#"+pipPlacer_1.GetComponent<PlacerInfo>().pipData+"#"+pipPlacer_2.GetComponent<PlacerInfo>().pipData+"#"+TPN;
 
 

@@ -23,6 +23,7 @@ public abstract class Match
 		GUISettingss.players = new[] { true, false, false, false };
 		Screen.width = 1280;
 		Screen.height = 720;
+		System.Globalization.CultureInfo.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
 		Program.Start(new[] { "seed=1" }.Concat(settings).ToArray());
 	}
 

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -15,6 +16,8 @@ public class OnlineTests : Match
 		string server = "127.0.0.1:" + ((IPEndPoint)relay.LocalEndpoint).Port;
 		System.Threading.Tasks.Task<TcpClient> accepted = relay.AcceptTcpClientAsync();
 		Start("seed=2", "onlinemode=true", "isMyTurn=true", "server=" + server);
+		// A locale whose decimal separator is the comma that separates a move's numbers.
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
 		using TcpClient other = accepted.Result;
 		StreamReader fromGame = new StreamReader(other.GetStream());
 		StreamWriter toGame = new StreamWriter(other.GetStream()) { AutoFlush = true };
@@ -32,6 +35,7 @@ public class OnlineTests : Match
 		Drag(opening, GameObject.Find("First").transform);
 		string move = fromGame.ReadLine();
 		Assert.StartsWith("M" + opening.GetComponent<TileInfo>().id + "#", move);
+		Assert.Equal(PC.pipPlacer_1.position.x, float.Parse(move.Split('#')[3].Split(',')[0], CultureInfo.InvariantCulture));
 		Assert.Equal(1, PC.currentPlayer);
 
 		int held = Rack(1).childCount, left = GI.tileBag.Count;
@@ -39,6 +43,13 @@ public class OnlineTests : Match
 		Run("wait 0.5");
 		Assert.Equal(held + 1, Rack(1).childCount);
 		Assert.Equal(left - 1, GI.tileBag.Count);
+		Assert.Equal(0, PC.currentPlayer);
+
+		PC.NextPlayer();
+		Transform reply = Rack(1).GetChild(0);
+		toGame.WriteLine($"M{reply.GetComponent<TileInfo>().id}#-12.5,1,0#0,90,0#-17.5,1,0#0,90,0#7.5,1,0#0,90,0#{Pip(2)}#{Pip(2)}#1");
+		Run("wait 0.5");
+		Assert.True(Vector3.Distance(new Vector3(-12.5f, 1, 0), reply.position) < 0.01f);
 		Assert.Equal(0, PC.currentPlayer);
 
 		GUINavegation.disconnect = true;
