@@ -1242,8 +1242,8 @@ public class GameInfo : MonoBehaviour
 	/// <summary>
 	/// The winner is currentPlayer. It gains the pips of every other rack and loses its own
 	/// leftover pips, e.g. opponents holding 12 and 5 with 3 left gives 12 + 5 - 3 = 14, added to
-	/// the stored total. Rack index i follows FindGameObjectsWithTag order, which is assumed to
-	/// equal seat order.
+	/// the stored total. Rack index i is the seat, taken from playersList, since
+	/// FindGameObjectsWithTag promises no order.
 	/// </summary>
 	private void ShowScore()
 	{
@@ -1251,7 +1251,7 @@ public class GameInfo : MonoBehaviour
 		int count = 0;
 		for(int i = 0; i < player.Length; i++)
 		{
-			foreach(Transform tilePieces in player[i].transform.GetChild(0))
+			foreach(Transform tilePieces in playersList[i].GetChild(0))
 			{
 				iTween.RotateTo(tilePieces.gameObject, iTween.Hash("z", 0, "islocal", true, "time", 0.2f));
 				
@@ -1291,7 +1291,7 @@ public class GameInfo : MonoBehaviour
 		GameObject[] player = GameObject.FindGameObjectsWithTag("Player");
 		for(int i = 0; i < player.Length; i++)
 		{
-			foreach(Transform tilePieces in player[i].transform.GetChild(0))
+			foreach(Transform tilePieces in playersList[i].GetChild(0))
 			{
 				tileValue += tilePieces.GetComponent<TileInfo>().upperValue + tilePieces.GetComponent<TileInfo>().lowerValue;
 			}
