@@ -164,11 +164,10 @@ public class PlacerInfo : MonoBehaviour
 			{
 				pip_1_Counter++;
 			}
-			
-			if (pip_1_Counter == 5)
-			{
-				GI.RearrangeChain();
-			}
+		}
+		if (pip_1_Counter == 5)
+		{
+			GI.RearrangeChain();
 		}
 		foreach (Transform t in PC.pipPlacer_2)
 		{
@@ -176,11 +175,10 @@ public class PlacerInfo : MonoBehaviour
 			{
 				pip_2_Counter++;
 			}
-			
-			if (pip_2_Counter == 5)
-			{
-				GI.RearrangeChain();
-			}
+		}
+		if (pip_2_Counter == 5)
+		{
+			GI.RearrangeChain();
 		}
 	}
 }
