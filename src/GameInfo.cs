@@ -507,7 +507,7 @@ public class GameInfo : MonoBehaviour
 			}
 			else
 			{
-				message = LanguageManager.GetText("Computer") + " " + (playerController.currentPlayer + 1) + " " + LanguageManager.GetText("won this match");
+				message = LanguageManager.GetText(GUISettingss.onlinemode || GUISettingss.players[playerController.currentPlayer] ? "Player" : "Computer") + " " + (playerController.currentPlayer + 1) + " " + LanguageManager.GetText("won this match");
 				GUISettingss.isMyTurn = true;
 			}
 			

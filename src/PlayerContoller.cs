@@ -258,7 +258,7 @@ public class PlayerContoller : MonoBehaviour
 				}
 			}
 
-			if(secondMove)
+			if(secondMove && GameInfo.chainList.Count > 1)
 			{
 				secondMove = false;
 			}
@@ -1154,7 +1154,7 @@ public class PlayerContoller : MonoBehaviour
 							
 							if(playerToCheck < 0)
 							{
-								playerToCheck = 0;
+								playerToCheck = GI.numberOfPlayers - 1;
 							}
 
 							if(playersMissingTiles[playerToCheck].Count > 0)
