@@ -8,6 +8,12 @@ public class AddTile : MonoBehaviour
 	// True when nothing left in the bag shows either end's pip.
 	public static bool isBagEmpty;
 
+	// The flag outlives the scene; a new match starts with a full bag.
+	void Start()
+	{
+		isBagEmpty = false;
+	}
+
 	public void Add(int index)
 	{
 		GameInfo GI = Camera.main.GetComponent<GameInfo>();

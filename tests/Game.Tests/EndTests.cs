@@ -70,4 +70,14 @@ public class EndTests : Match
 		Assert.Equal(lowest, PC.currentPlayer);
 		Assert.Equal(score, PlayerPrefs.GetInt("Score" + lowest));
 	}
+
+	[Fact]
+	public void TheNextMatchAfterABlockedGameGoesOnPastTheComputersOpeningTile()
+	{
+		AddTile.isBagEmpty = true; // as the blocked game left it
+		Start("iRackCount=3");
+		Run("wait 4");
+		Assert.Single(GameInfo.chainList);
+		Assert.False(GI.endGame);
+	}
 }
