@@ -1171,7 +1171,7 @@ public class GameInfo : MonoBehaviour
 	{
 		// Same centring as dealing: with 5 tiles delta is 14 and slots are -14, -7, 0, 7, 14.
 		float delta = 3.5f * (mainPlayer.GetChild(0).childCount - 1);
-		PlayerContoller pheo = GetComponent<PlayerContoller>();
+		PlayerContoller playerController = GetComponent<PlayerContoller>();
 		if(mainPlayer.GetChild(0).childCount > 0)
 		{
 			for(int tile = 0; tile < mainPlayer.GetChild(0).childCount; tile++)
@@ -1182,21 +1182,21 @@ public class GameInfo : MonoBehaviour
 				
 				if(mainPlayer.name != "Player 1" || GUISettingss.passAndPlay)
 				{
-					if(GUISettingss.passAndPlay && GUISettingss.players[pheo.currentPlayer])
+					if(GUISettingss.passAndPlay && GUISettingss.players[playerController.currentPlayer])
 					{
-						if(!GUISettingss.keepStealing || (GUISettingss.keepStealing && !pheo.canAdd))
+						if(!GUISettingss.keepStealing || (GUISettingss.keepStealing && !playerController.canAdd))
 						{
 							iTween.RotateTo(mainPlayer.GetChild(0).GetChild(tile).gameObject, iTween.Hash("z", 180, "islocal", true, "delay", flipDelay, "time", 0.2f));
 						}
-						else if(GUISettingss.keepStealing && pheo.canAdd)
+						else if(GUISettingss.keepStealing && playerController.canAdd)
 						{
-							if(numberOfPlayers == 2 && pheo.currentPlayer == 1 || numberOfPlayers == 4 && pheo.currentPlayer == 2)
+							if(numberOfPlayers == 2 && playerController.currentPlayer == 1 || numberOfPlayers == 4 && playerController.currentPlayer == 2)
 							{
 								GUINavegation.showNavigation = false;
 							}
 							
-							pheo.flipTiles = false;
-							pheo.FlipCurrentPlayerTiles();
+							playerController.flipTiles = false;
+							playerController.FlipCurrentPlayerTiles();
 						}
 					}
 					else
@@ -1207,17 +1207,17 @@ public class GameInfo : MonoBehaviour
 			// The flip delay is used once, then reset.
 			flipDelay = 0;
 			
-			if(!GUISettingss.keepStealing || !GUISettingss.players[pheo.currentPlayer])
+			if(!GUISettingss.keepStealing || !GUISettingss.players[playerController.currentPlayer])
 			{
-				pheo.flipTiles = true;
+				playerController.flipTiles = true;
 			}
-			else if(pheo.canAdd)
+			else if(playerController.canAdd)
 			{
-				pheo.flipTiles = false;
+				playerController.flipTiles = false;
 			}
 			else
 			{
-				pheo.flipTiles = true;
+				playerController.flipTiles = true;
 			}
 		}
 	}
@@ -1323,7 +1323,7 @@ public class GameInfo : MonoBehaviour
 	/// </summary>
 	public void SaveChainAndRacks()
 	{
-		PlayerContoller pheo = GetComponent<PlayerContoller>();
+		PlayerContoller playerController = GetComponent<PlayerContoller>();
 		
 		GUISettingss.gameChain = string.Empty;
 		
@@ -1355,22 +1355,22 @@ public class GameInfo : MonoBehaviour
 											chainList[t].transform.eulerAngles.z + "*";
 			}
 			
-			GUISettingss.gameChain +=  	pheo.pipPlacer_1.position.x + "*" + pheo.pipPlacer_1.position.y + "*" + pheo.pipPlacer_1.position.z + "*" +
-										pheo.pipPlacer_1.eulerAngles.x + "*" + pheo.pipPlacer_1.eulerAngles.y + "*" + pheo.pipPlacer_1.eulerAngles.z + "*" +
-										pheo.pipPlacer_1.GetComponent<PlacerInfo>().pipData + "*";
+			GUISettingss.gameChain +=  	playerController.pipPlacer_1.position.x + "*" + playerController.pipPlacer_1.position.y + "*" + playerController.pipPlacer_1.position.z + "*" +
+										playerController.pipPlacer_1.eulerAngles.x + "*" + playerController.pipPlacer_1.eulerAngles.y + "*" + playerController.pipPlacer_1.eulerAngles.z + "*" +
+										playerController.pipPlacer_1.GetComponent<PlacerInfo>().pipData + "*";
 										
-			GUISettingss.gameChain +=  	pheo.pipPlacer_2.position.x + "*" + pheo.pipPlacer_2.position.y + "*" + pheo.pipPlacer_2.position.z + "*" +
-										pheo.pipPlacer_2.eulerAngles.x + "*" + pheo.pipPlacer_2.eulerAngles.y + "*" + pheo.pipPlacer_2.eulerAngles.z + "*" + 
-										pheo.pipPlacer_2.GetComponent<PlacerInfo>().pipData + "*";
+			GUISettingss.gameChain +=  	playerController.pipPlacer_2.position.x + "*" + playerController.pipPlacer_2.position.y + "*" + playerController.pipPlacer_2.position.z + "*" +
+										playerController.pipPlacer_2.eulerAngles.x + "*" + playerController.pipPlacer_2.eulerAngles.y + "*" + playerController.pipPlacer_2.eulerAngles.z + "*" + 
+										playerController.pipPlacer_2.GetComponent<PlacerInfo>().pipData + "*";
 										
 			// Last field has no trailing '*', so it becomes the final element of the split.
-			GUISettingss.gameChain += pheo.currentPlayer;
+			GUISettingss.gameChain += playerController.currentPlayer;
 		}
 	}
 	
 	private void LoadChainAndRacks()
 	{
-		PlayerContoller pheo = GetComponent<PlayerContoller>();
+		PlayerContoller playerController = GetComponent<PlayerContoller>();
 		
 		int position = 0;
 		int count = 0;
@@ -1457,7 +1457,7 @@ public class GameInfo : MonoBehaviour
 					tileBag[tileNr].transform.position = new Vector3(X_value, Y_value, Z_value);
 					tileBag[tileNr].transform.eulerAngles = new Vector3(X_value_R, Y_value_R, Z_value_R);
 					tileBag[tileNr].GetComponent<TileInfo>().isPlaced = true;
-					tileBag[tileNr].transform.parent = pheo.board;
+					tileBag[tileNr].transform.parent = playerController.board;
 					tileBag[tileNr].layer = 0;
 					tileBag[tileNr].GetComponent<Renderer>().castShadows = true;
 					
@@ -1474,7 +1474,7 @@ public class GameInfo : MonoBehaviour
 		float Z_Value = float.Parse(parse[delimiter]);
 		delimiter++;
 		
-		pheo.pipPlacer_1.position = new Vector3(X_Value, Y_Value, Z_Value);
+		playerController.pipPlacer_1.position = new Vector3(X_Value, Y_Value, Z_Value);
 		
 		float X_Value_R = float.Parse(parse[delimiter]);
 		delimiter++;
@@ -1483,9 +1483,9 @@ public class GameInfo : MonoBehaviour
 		float Z_Value_R = float.Parse(parse[delimiter]);
 		delimiter++;
 		
-		pheo.pipPlacer_1.eulerAngles = new Vector3(X_Value_R, Y_Value_R, Z_Value_R);
+		playerController.pipPlacer_1.eulerAngles = new Vector3(X_Value_R, Y_Value_R, Z_Value_R);
 		
-		pheo.pipPlacer_1.GetComponent<PlacerInfo>().pipData = int.Parse(parse[delimiter]);
+		playerController.pipPlacer_1.GetComponent<PlacerInfo>().pipData = int.Parse(parse[delimiter]);
 		delimiter++;
 		
 		X_Value = float.Parse(parse[delimiter]);
@@ -1495,7 +1495,7 @@ public class GameInfo : MonoBehaviour
 		Z_Value = float.Parse(parse[delimiter]);
 		delimiter++;
 		
-		pheo.pipPlacer_2.position = new Vector3(X_Value, Y_Value, Z_Value);
+		playerController.pipPlacer_2.position = new Vector3(X_Value, Y_Value, Z_Value);
 		
 		X_Value_R = float.Parse(parse[delimiter]);
 		delimiter++;
@@ -1504,30 +1504,30 @@ public class GameInfo : MonoBehaviour
 		Z_Value_R = float.Parse(parse[delimiter]);
 		delimiter++;
 		
-		pheo.pipPlacer_2.eulerAngles = new Vector3(X_Value_R, Y_Value_R, Z_Value_R);
+		playerController.pipPlacer_2.eulerAngles = new Vector3(X_Value_R, Y_Value_R, Z_Value_R);
 		
-		pheo.pipPlacer_2.GetComponent<PlacerInfo>().pipData = int.Parse(parse[delimiter]);
+		playerController.pipPlacer_2.GetComponent<PlacerInfo>().pipData = int.Parse(parse[delimiter]);
 		delimiter++;
 		
-		pheo.currentPlayer = int.Parse(parse[delimiter]);
+		playerController.currentPlayer = int.Parse(parse[delimiter]);
 		
 		// A double at either end of the chain enables the matching placer's extra sides, the same
 		// rule RearrangeChain applies after relayout.
 		if(chainList[0].GetComponent<TileInfo>().upperValue == chainList[0].GetComponent<TileInfo>().lowerValue)
 		{
-			pheo.PlacerEnabler(pheo.pipPlacer_1, true);
+			playerController.PlacerEnabler(playerController.pipPlacer_1, true);
 		}
 		else
-			pheo.PlacerEnabler(pheo.pipPlacer_1, false);
+			playerController.PlacerEnabler(playerController.pipPlacer_1, false);
 			
 		if(chainList[chainList.Count - 1].GetComponent<TileInfo>().upperValue == chainList[chainList.Count - 1].GetComponent<TileInfo>().lowerValue)
 		{
-			pheo.PlacerEnabler(pheo.pipPlacer_2, true);
+			playerController.PlacerEnabler(playerController.pipPlacer_2, true);
 		}
 		else
-			pheo.PlacerEnabler(pheo.pipPlacer_2, false);
+			playerController.PlacerEnabler(playerController.pipPlacer_2, false);
 			
-		StartCoroutine(pheo.pipPlacer_1.GetComponent<PlacerInfo>().CheckAdjacentTiles());
+		StartCoroutine(playerController.pipPlacer_1.GetComponent<PlacerInfo>().CheckAdjacentTiles());
 	}
 	
 	#endregion
