@@ -111,8 +111,8 @@ public class GameInfo : MonoBehaviour
 		}
 		
 		PC = GetComponent<PlayerContoller>();
-		int iTemp = 3;
-		int cLoop = 0;
+		int unusedValues = 3;
+		int lowerStart = 0;
 		
 		// The draw tile is cloned from the same prefab as the playing tiles; its TileInfo is
 		// swapped for AddTile below.
@@ -146,20 +146,20 @@ public class GameInfo : MonoBehaviour
 		boardLogo.GetComponent<Renderer>().material = logoSet[GUISettingss.tableType];
 			
 		if(GUISettingss.iSetType == 6)
-			iTemp = 3;
+			unusedValues = 3;
 		else
-			iTemp = 0;
+			unusedValues = 0;
 		
 		hideDistance = 0.0f;
 		if(GUISettingss.showInstructions)
 			showGameGuide = true;
 		
-		// Builds every unordered pair once: lower starts at cLoop, which follows upper, so each
-		// tile has lower >= upper and no mirrored duplicate. With 7 materials and iTemp 0 that is
-		// 7*8/2 = 28 tiles; with set type 6, iTemp 3 leaves 4 values and 10 tiles.
-		for(int upper = 0; upper < upperMaterial.Length - iTemp; upper++)
+		// Builds every unordered pair once: lower starts at lowerStart, which follows upper, so each
+		// tile has lower >= upper and no mirrored duplicate. With 7 materials and unusedValues 0 that is
+		// 7*8/2 = 28 tiles; with set type 6, unusedValues 3 leaves 4 values and 10 tiles.
+		for(int upper = 0; upper < upperMaterial.Length - unusedValues; upper++)
 		{
-			for(int lower = cLoop; lower < upperMaterial.Length - iTemp; lower++)
+			for(int lower = lowerStart; lower < upperMaterial.Length - unusedValues; lower++)
 			{
 				Material[] mats = new Material[] { baseSet[GUISettingss.tileType], upperMaterial[lower], upperMaterial[upper]};
 				
@@ -179,7 +179,7 @@ public class GameInfo : MonoBehaviour
 				instantiatedTile.GetComponent<Renderer>().castShadows = false;
 				tileBag.Add(instantiatedTile);
 			}
-			cLoop++;
+			lowerStart++;
 		}
 		
 		// Player count is clamped to 1..4 because the screen layout in Update and the colour
@@ -736,7 +736,7 @@ public class GameInfo : MonoBehaviour
 		bool doubleAlign = false;
 		int rightClimb = 0;
 		int leftClimb = 0;
-		int tempNum = 0;
+		int firstIndex = 0;
 		
 		// change is the chain index where the next corner is taken: 4 tiles past firstTile, or 3
 		// for set type 6.
@@ -749,12 +749,12 @@ public class GameInfo : MonoBehaviour
 		{
 			if(chainList[a] == firstTile)
 			{
-				tempNum = a;
+				firstIndex = a;
 				change += a;
 			}
 		}
 		
-		TileInfo tileData = chainList[tempNum].GetComponent<TileInfo>();
+		TileInfo tileData = chainList[firstIndex].GetComponent<TileInfo>();
 		PlacerInfo pipData = GetComponent<PlayerContoller>().pipPlacer_1.GetComponent<PlacerInfo>();
 			
 		tileData.transform.position = new Vector3(0, 1, 0);
@@ -783,7 +783,7 @@ public class GameInfo : MonoBehaviour
 		
 		pipData = GetComponent<PlayerContoller>().pipPlacer_2.GetComponent<PlacerInfo>();
 		
-		for(int i = tempNum + 1; i < chainList.Count; i++)
+		for(int i = firstIndex + 1; i < chainList.Count; i++)
 		{
 			tileData = chainList[i].GetComponent<TileInfo>();
 			
@@ -932,13 +932,13 @@ public class GameInfo : MonoBehaviour
 		// The left branch mirrors the right: the first corner sits 4 tiles before firstTile (3 for
 		// set type 6) and change counts downward.
 		if(GUISettingss.iSetType == 6)
-			change = tempNum - 3;
+			change = firstIndex - 3;
 		else 
-			change = tempNum - 4;
+			change = firstIndex - 4;
 		side = "RightUp";
 		doubleAlign = false;
 		
-		for(int i = tempNum - 1; i >= 0; i--)
+		for(int i = firstIndex - 1; i >= 0; i--)
 		{
 			tileData = chainList[i].GetComponent<TileInfo>();
 			
@@ -1375,7 +1375,7 @@ public class GameInfo : MonoBehaviour
 		int position = 0;
 		int count = 0;
 		
-		int firstTCount = 0;
+		int chainCount = 0;
 		
 		int delimiter = 0;
 		
@@ -1418,10 +1418,10 @@ public class GameInfo : MonoBehaviour
 		}
 
 		// After the racks, position points at the chain count written by SaveChainAndRacks.
-		firstTCount = int.Parse(parse[position]);
+		chainCount = int.Parse(parse[position]);
 		delimiter = position + 1;
 		
-		for(int count_2 = 0; count_2 < firstTCount; count_2++)
+		for(int chainTile = 0; chainTile < chainCount; chainTile++)
 		{
 			// Scans the whole bag for every chain entry; a match removes the tile and the loop
 			// keeps going over the shifted list, so the entry after a match is skipped for that

@@ -133,9 +133,9 @@ public class PlayerContoller : MonoBehaviour
 			h = widthLimit * Screen.height / Screen.width;
 		}
 
-		Event release = Event.current;
+		Event currentEvent = Event.current;
 
-		if(release.isMouse && release.type == EventType.MouseDown && release.clickCount == 2 && canDoubleClick){
+		if(currentEvent.isMouse && currentEvent.type == EventType.MouseDown && currentEvent.clickCount == 2 && canDoubleClick){
 			doubleClickAux = true;
 		}
 
@@ -396,7 +396,7 @@ public class PlayerContoller : MonoBehaviour
 					if(hitChecker.transform.GetComponent<TileInfo>().isPlaced && !isCenterSet)
 					{
 						if(currentPlayer == 0 || GUISettingss.players[currentPlayer] || GI.endGame){
-							GameObject[] enemyTiles = GameObject.FindGameObjectsWithTag("Player");
+							GameObject[] players = GameObject.FindGameObjectsWithTag("Player");
 							isCenterSet = true;
 							currentTile = GI.chainCenterHelper;
 							currentTile.position = hitChecker.transform.position;
@@ -407,9 +407,9 @@ public class PlayerContoller : MonoBehaviour
 								item.layer = 2;
 							}
 							pipPlacer_1.parent = pipPlacer_2.parent = currentTile;
-							for(int i = 0; i < enemyTiles.Length; ++i)
+							for(int i = 0; i < players.Length; ++i)
 							{
-								enemyTiles[i].transform.Find("Player Rack Background").gameObject.layer = 2;
+								players[i].transform.Find("Player Rack Background").gameObject.layer = 2;
 							}
 							foreach(Transform item in transform.Find("Player "+(currentPlayer+1)).Find("Player Rack")){
 								item.gameObject.layer = 2;
@@ -525,7 +525,7 @@ public class PlayerContoller : MonoBehaviour
 		if( currentTile != null && currentTile.name != "Tile")
 		{
 			chainOffset = chainOffset + chainTempOffset;
-			GameObject[] endTiles = GameObject.FindGameObjectsWithTag("Player");
+			GameObject[] players = GameObject.FindGameObjectsWithTag("Player");
 			currentTile = null;
 			isCenterSet = false;
 			foreach(GameObject item in GameInfo.chainList)
@@ -534,9 +534,9 @@ public class PlayerContoller : MonoBehaviour
 				item.layer = 0;
 			}
 			pipPlacer_1.parent = pipPlacer_2.parent = board;
-			for(int i = 0; i < endTiles.Length; ++i)
+			for(int i = 0; i < players.Length; ++i)
 			{
-				endTiles[i].transform.Find("Player Rack Background").gameObject.layer = 0;
+				players[i].transform.Find("Player Rack Background").gameObject.layer = 0;
 			}
 			foreach(Transform item in transform.Find("Player "+(currentPlayer+1)).Find("Player Rack")){
 				item.gameObject.layer = 8;
