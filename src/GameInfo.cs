@@ -277,7 +277,7 @@ public class GameInfo : MonoBehaviour
 				tileBag.RemoveAt(iRandomTile);
 				
 				if(iTile == 0)
-					iTileIdString = "" + iRandomTile + "";
+					iTileIdString = "" + iRandomTile;
 				else
 					iTileIdString = iTileIdString + "-" + iRandomTile;
 			}
@@ -347,7 +347,7 @@ public class GameInfo : MonoBehaviour
 			// Hands are applied seat 1 first, then seat 0, and indices are used in the order sent,
 			// so the bag shrinks the same way it did for the dealer. Index 0 is the seat prefix
 			// and is skipped.
-			string[] newHand1 = (OnlineManager.newHand1.Split("-"[0]));
+			string[] newHand1 = OnlineManager.newHand1.Split("-"[0]);
 			OnlineManager.newHand1 = string.Empty;
 			
 			for(int i = 1; i < newHand1.Length; i++)
@@ -369,7 +369,7 @@ public class GameInfo : MonoBehaviour
 				tileBag.RemoveAt(iRandomTile);
 			}
 			
-			string[] newHand0 = (OnlineManager.newHand0.Split("-"[0]));
+			string[] newHand0 = OnlineManager.newHand0.Split("-"[0]);
 			OnlineManager.newHand0 = string.Empty;
 			
 			for(int i = 1; i < newHand0.Length; i++)
@@ -471,7 +471,7 @@ public class GameInfo : MonoBehaviour
 			if(numberOfPlayers == 2)
 			{		
 				playerGUIStyle.normal.background = playerColors[0];
-				GUI.Box(new Rect(m_Width * 0.5f - 256, m_Height - (7), 512, 8), string.Empty, playerGUIStyle);
+				GUI.Box(new Rect(m_Width * 0.5f - 256, m_Height - 7, 512, 8), string.Empty, playerGUIStyle);
 				
 				playerGUIStyle.normal.background = playerColors[1];
 				GUI.Box(new Rect(m_Width * 0.5f - 256, 0, 512, 8), string.Empty, playerGUIStyle);
@@ -480,10 +480,10 @@ public class GameInfo : MonoBehaviour
 			else
 			{
 				playerGUIStyle.normal.background = playerColors[0];
-				GUI.Box(new Rect(m_Width * 0.5f - 256, m_Height - (7), 512, 8), string.Empty, playerGUIStyle);
+				GUI.Box(new Rect(m_Width * 0.5f - 256, m_Height - 7, 512, 8), string.Empty, playerGUIStyle);
 				
 				playerGUIStyle.normal.background = playerColors[1];
-				GUI.Box(new Rect(m_Width - (7), m_Height * 0.5f - 256, 8, 512), string.Empty, playerGUIStyle);
+				GUI.Box(new Rect(m_Width - 7, m_Height * 0.5f - 256, 8, 512), string.Empty, playerGUIStyle);
 				
 				playerGUIStyle.normal.background = playerColors[2];
 				GUI.Box(new Rect(m_Width * 0.5f - 256, 0, 512, 8), string.Empty, playerGUIStyle);
@@ -572,10 +572,9 @@ public class GameInfo : MonoBehaviour
 		{
 			GUI.skin = skinRest;
 			
-			GUIStyle textStyle = new GUIStyle();
 			// This holds the skin's label style, not a copy, so the sizes set below change the
 			// skin's label; the font size is put back to 16 at the end.
-			textStyle = GUI.skin.label;
+			GUIStyle textStyle = GUI.skin.label;
 
 			GUI.Label(new Rect(m_Width / 2 - 256, m_Height / 2 - 256, 512, 512), gameGuide);
 			

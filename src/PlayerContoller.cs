@@ -1418,11 +1418,8 @@ public class PlayerContoller : MonoBehaviour
 			//primer tile
 			Transform placerPos = GameObject.Find("First").transform;
 			
-			Transform helperTransformP2 = pipPlacer_1;
-			Transform helperTransformP4 = currentTile;
-			
-			pipPlacer_2.parent = helperTransformP4;
-			helperTransformP2.parent = helperTransformP4;
+			pipPlacer_2.parent = currentTile;
+			pipPlacer_1.parent = currentTile;
 			
 			iTween.MoveTo(firstTile.gameObject, iTween.Hash("position", placerPos.position, "oncomplete","AITilePlace", "oncompleteparams", firstTile.gameObject, "oncompletetarget", gameObject, "time", 0.25f));
 			firstTile.transform.eulerAngles = placerPos.eulerAngles;
@@ -1471,11 +1468,8 @@ public class PlayerContoller : MonoBehaviour
 			firstTile = null;
 			secondMove = true;
 			
-			helperTransformP2 = pipPlacer_1;
-			helperTransformP4 = board;
-			
-			pipPlacer_2.parent = helperTransformP4;
-			helperTransformP2.parent = helperTransformP4;
+			pipPlacer_2.parent = board;
+			pipPlacer_1.parent = board;
 		}
 		
 		GI.TempMainPlayerArrange();
