@@ -154,9 +154,9 @@ public class GameInfo : MonoBehaviour
 		if(GUISettingss.showInstructions)
 			showGameGuide = true;
 		
-		// Builds every unordered pair once: lower starts at lowerStart, which follows upper, so each
-		// tile has lower >= upper and no mirrored duplicate. With 7 materials and unusedValues 0 that is
-		// 7*8/2 = 28 tiles; with set type 6, unusedValues 3 leaves 4 values and 10 tiles.
+		// Builds every unordered pair once: lowerStart follows upper, so each tile has lower >= upper
+		// and no mirrored duplicate. With 7 materials and unusedValues 0 that is 7*8/2 = 28 tiles;
+		// with set type 6, unusedValues 3 leaves 4 values and 10 tiles.
 		for(int upper = 0; upper < upperMaterial.Length - unusedValues; upper++)
 		{
 			for(int lower = lowerStart; lower < upperMaterial.Length - unusedValues; lower++)
