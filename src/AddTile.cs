@@ -40,6 +40,8 @@ public class AddTile : MonoBehaviour
 
 		if(GI.tileBag.Count == 0)
 		{
+			if(GUISettingss.onlinemode)
+				GI.onlineMngr.SendPass();
 			CheckAllPlayersRack();
 			return;
 		}

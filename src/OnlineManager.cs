@@ -6,8 +6,8 @@ using System.Threading;
 
 /// <summary>
 /// The link to the other player through the game's server: one line per message, the first letter
-/// saying what it is (H hand, M move, C continue, D draw). The connection is static so it outlives
-/// scene loads.
+/// saying what it is (H hand, M move, C continue, D draw, P pass at an empty bag). The connection is
+/// static so it outlives scene loads.
 /// </summary>
 public class OnlineManager : MonoBehaviour
 {
@@ -75,6 +75,11 @@ public class OnlineManager : MonoBehaviour
 		Send("D" + index);
 	}
 
+	public void SendPass()
+	{
+		Send("P");
+	}
+
 	void Update()
 	{
 		if(GUINavegation.disconnect)
@@ -111,6 +116,8 @@ public class OnlineManager : MonoBehaviour
 				if(!GUISettingss.keepStealing)
 					PC.NextPlayer();
 			}
+			else if(line[0] == 'P')
+				Camera.main.GetComponent<PlayerContoller>().transform.Find("Add Tile").GetComponent<AddTile>().CheckAllPlayersRack();
 		}
 	}
 }

@@ -6,21 +6,38 @@ using System.Net.Sockets;
 using UnityEngine;
 using Xunit;
 
-public class OnlineTests : Match
+public class OnlineTests : Match, System.IDisposable
 {
+	readonly TcpListener relay = new TcpListener(IPAddress.Loopback, 0);
+	StreamReader fromGame;
+	StreamWriter toGame;
+
+	// The dealing side, linked to this test as the other side.
+	void StartDealer()
+	{
+		relay.Start();
+		System.Threading.Tasks.Task<TcpClient> accepted = relay.AcceptTcpClientAsync();
+		Start("seed=2", "onlinemode=true", "isMyTurn=true", "server=127.0.0.1:" + ((IPEndPoint)relay.LocalEndpoint).Port);
+		TcpClient other = accepted.Result;
+		other.ReceiveTimeout = 5000;
+		fromGame = new StreamReader(other.GetStream());
+		toGame = new StreamWriter(other.GetStream()) { AutoFlush = true };
+	}
+
+	// Closes the link even when a test fails, so the next one connects afresh.
+	public void Dispose()
+	{
+		GUINavegation.disconnect = true;
+		Run("wait 0.1");
+		relay.Stop();
+	}
+
 	[Fact]
 	public void TheDealerSendsBothHandsAndItsMovesAndTakesTheOtherSidesDraw()
 	{
-		TcpListener relay = new TcpListener(IPAddress.Loopback, 0);
-		relay.Start();
-		string server = "127.0.0.1:" + ((IPEndPoint)relay.LocalEndpoint).Port;
-		System.Threading.Tasks.Task<TcpClient> accepted = relay.AcceptTcpClientAsync();
-		Start("seed=2", "onlinemode=true", "isMyTurn=true", "server=" + server);
+		StartDealer();
 		// A locale whose decimal separator is the comma that separates a move's numbers.
 		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
-		using TcpClient other = accepted.Result;
-		StreamReader fromGame = new StreamReader(other.GetStream());
-		StreamWriter toGame = new StreamWriter(other.GetStream()) { AutoFlush = true };
 
 		// Replaying the hands on a fresh bag, as the other side does, gives this side's racks.
 		var bag = Enumerable.Range(0, 7).SelectMany(u => Enumerable.Range(u, 7 - u).Select(l => "" + u + l)).ToList();
@@ -52,9 +69,35 @@ public class OnlineTests : Match
 		Assert.True(Vector3.Distance(new Vector3(-12.5f, 1, 0), reply.position) < 0.01f);
 		Assert.Equal(0, PC.currentPlayer);
 
-		GUINavegation.disconnect = true;
-		Run("wait 0.1");
+		Dispose();
 		Assert.Null(fromGame.ReadLine());
-		relay.Stop();
+	}
+
+	[Fact]
+	public void APassAtAnEmptyBagReachesTheOtherSideAndComesBack()
+	{
+		StartDealer();
+		Drag(PC.firstTile.transform, GameObject.Find("First").transform);
+		foreach (Transform tile in Enumerable.Range(0, 2).SelectMany(s => Rack(s).Cast<Transform>()).ToList())
+			tile.parent = null;
+		Give(0, 0, 5);
+		Give(1, 1, 1);
+		Give(1, 3, 3);
+		GI.tileBag.Clear();
+
+		// The other side has nothing for 5 and 0 and passes; this side's 05 fits.
+		SetPips(5, 0);
+		toGame.WriteLine("P");
+		Run("wait 0.5");
+		Assert.Equal(0, PC.currentPlayer);
+
+		// Nothing here fits 3, the other side's 33 does: the click passes on both sides.
+		SetPips(3, 3);
+		Run($"click {At(PC.transform.Find("Add Tile").position)}", "wait 0.5");
+		Assert.Equal(1, PC.currentPlayer);
+		Assert.False(GI.endGame);
+		string line;
+		while ((line = fromGame.ReadLine()) != "P")
+			Assert.Matches("^[HM]", line);
 	}
 }
